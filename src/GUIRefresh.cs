@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GUIRefresh : MonoBehaviour
+{
+	void Start ()
+	{
+		GUIResolution.instance.RefreshPanel(this.gameObject);
+	}
+}
