@@ -118,6 +118,7 @@ public class GUIResolution : MonoBehaviour
                 }
             }
         }
+        StartCoroutine(refreshColliders(go));
     }
 
     void FixRoot()

@@ -196,6 +196,7 @@ public class ShopCharacter : MonoBehaviour
 
 	void Start ()
 	{
+		SetNames ();
 		Init ();
 	}
 

@@ -1,0 +1,119 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Starts the scene and runs frames; each typed line stands for a tap: "Component.Method args" calls that
+/// public method of the scene's component, "wait N" lets N seconds pass. After each line the screen is
+/// printed: the active panel and the text of every active label.
+/// </summary>
+public static class Program
+{
+    /// <summary>Exits with 1 when a line failed or a script threw, so a scripted run can be checked.</summary>
+    public static int Main()
+    {
+        bool failed = false;
+        Scene.Load();
+        Console.WriteLine(Screen());
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                continue;
+            }
+            Console.WriteLine("> " + line);
+            try
+            {
+                string result = Run(line);
+                if (result != null)
+                {
+                    Console.WriteLine(result);
+                }
+            }
+            catch (Exception e)
+            {
+                failed = true;
+                Console.WriteLine("error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
+            }
+            Console.WriteLine(Screen());
+        }
+        return failed || EngineHost.Exceptions.Count > 0 ? 1 : 0;
+    }
+
+    /// <summary>Runs one typed line and returns what the called method returned, if anything.</summary>
+    public static string Run(string line)
+    {
+        string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words[0] == "wait")
+        {
+            EngineHost.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+            return null;
+        }
+        string[] target = words[0].Split('.');
+        MonoBehaviour component = FindComponent(target[0]);
+        int count = words.Length - 1;
+        foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+        {
+            ParameterInfo[] parameters = method.GetParameters();
+            int required = Array.FindAll(parameters, p => !p.IsOptional).Length;
+            if (method.Name != target[1] || count < required || count > parameters.Length)
+            {
+                continue;
+            }
+            object[] values = new object[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                values[i] = i < count ? Convert(words[i + 1], parameters[i].ParameterType) : parameters[i].DefaultValue;
+            }
+            object result = method.Invoke(component, values);
+            if (result is IEnumerator routine)
+            {
+                component.StartCoroutine(routine);
+                result = null;
+            }
+            EngineHost.Step(1f / 30f);
+            return method.ReturnType == typeof(void) || result == null ? null : "= " + result;
+        }
+        throw new ArgumentException("no public method " + words[0] + " taking " + count + " arguments");
+    }
+
+    private static object Convert(string word, Type type)
+    {
+        return type.IsEnum ? Enum.Parse(type, word) : System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
+    }
+
+    private static MonoBehaviour FindComponent(string typeName)
+    {
+        MonoBehaviour found = null;
+        foreach (MonoBehaviour behaviour in (MonoBehaviour[])UnityEngine.Resources.FindObjectsOfTypeAll(typeof(MonoBehaviour)))
+        {
+            if (behaviour.GetType().Name == typeName && (found == null || (!found.gameObject.activeInHierarchy && behaviour.gameObject.activeInHierarchy)))
+            {
+                found = behaviour;
+            }
+        }
+        if (found == null)
+        {
+            throw new ArgumentException("no component " + typeName + " in the scene");
+        }
+        return found;
+    }
+
+    /// <summary>The active panel's name and the text of every active label.</summary>
+    public static string Screen()
+    {
+        string screen = "[" + GUIController.instance.GetActivePanelName() + "]";
+        foreach (UILabel label in (UILabel[])UnityEngine.Resources.FindObjectsOfTypeAll(typeof(UILabel)))
+        {
+            if (label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
+            {
+                screen += "\n  " + label.name + ": " + label.text;
+            }
+        }
+        return screen;
+    }
+}

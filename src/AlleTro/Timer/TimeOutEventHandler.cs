@@ -1,0 +1,4 @@
+namespace AlleTro.Timer
+{
+    public delegate void TimeOutEventHandler();
+}
