@@ -60,7 +60,7 @@ public class TunnelObj : MonoBehaviour {
                     positiveDir = false;
                 }
                 else
-                    transform.Translate(Vector3.forward * speed * Time.deltaTime, Space.World);
+                    transform.Translate(Vector3.forward * speed * Time.deltaTime, Space.Self);
             }
         }
     }
