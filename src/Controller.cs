@@ -106,7 +106,33 @@ public class Controller : MonoBehaviour
 
     public void DisablePhysics()
     {
-        Rigidbody body = GetComponent<Rigidbody>();
+        DisablePhysics(gameObject);
+    }
+
+    public void TurnPoliceLightsOn()
+    {
+        SetActive(policeLights, true);
+    }
+
+    public void TurnPoliceLightsOff()
+    {
+        SetActive(policeLights, false);
+    }
+
+    public void TurnHeadLightsOn()
+    {
+        SetActive(headLights, true);
+    }
+
+    public void TurnHeadLightsOff()
+    {
+        SetActive(headLights, false);
+    }
+
+    // Shared with ControllerEnemyFollow, which has a body and head lights too.
+    internal static void DisablePhysics(GameObject vehicle)
+    {
+        Rigidbody body = vehicle.GetComponent<Rigidbody>();
         if (body != null)
         {
             body.isKinematic = true;
@@ -114,35 +140,11 @@ public class Controller : MonoBehaviour
         }
     }
 
-    public void TurnPoliceLightsOn()
+    internal static void SetActive(GameObject[] objects, bool active)
     {
-        for (int i = 0; i < policeLights.Length; i++)
+        for (int i = 0; i < objects.Length; i++)
         {
-            policeLights[i].SetActive(true);
-        }
-    }
-
-    public void TurnPoliceLightsOff()
-    {
-        for (int i = 0; i < policeLights.Length; i++)
-        {
-            policeLights[i].SetActive(false);
-        }
-    }
-
-    public void TurnHeadLightsOn()
-    {
-        for (int i = 0; i < headLights.Length; i++)
-        {
-            headLights[i].SetActive(true);
-        }
-    }
-
-    public void TurnHeadLightsOff()
-    {
-        for (int i = 0; i < headLights.Length; i++)
-        {
-            headLights[i].SetActive(false);
+            objects[i].SetActive(active);
         }
     }
 

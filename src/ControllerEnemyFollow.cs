@@ -45,27 +45,16 @@ public class ControllerEnemyFollow : MonoBehaviour
 
     public void DisablePhysics()
     {
-        Rigidbody body = GetComponent<Rigidbody>();
-        if (body != null)
-        {
-            body.isKinematic = true;
-            body.velocity = Vector3.zero;
-        }
+        Controller.DisablePhysics(gameObject);
     }
 
     public void TurnHeadLightsOn()
     {
-        for (int i = 0; i < headLights.Length; i++)
-        {
-            headLights[i].SetActive(true);
-        }
+        Controller.SetActive(headLights, true);
     }
 
     public void TurnHeadLightsOff()
     {
-        for (int i = 0; i < headLights.Length; i++)
-        {
-            headLights[i].SetActive(false);
-        }
+        Controller.SetActive(headLights, false);
     }
 }

@@ -299,43 +299,19 @@ public partial class GUIController : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// A level equal to the table length means every upgrade is bought.
-    /// </summary>
     public void SetUpgradeItemsCost()
     {
         ShopCharacter shop = ShopCharacter.Instance;
-        int car = shop.GetSelectedCar();
+        ShopCharacter.CharacterData car = shop.players[shop.GetSelectedCar()];
+        ShowUpgradeCost(nitroCostLabel, shop.nitroLevels, car.nitroLevel);
+        ShowUpgradeCost(magnetCostLabel, shop.magnetLevels, car.magnetLevel);
+        ShowUpgradeCost(multScoreCostLabel, shop.multScoreLevels, car.multScoreLevel);
+    }
 
-        int level = shop.players[car].nitroLevel;
-        if (level >= shop.nitroLevels.Length)
-        {
-            nitroCostLabel.text = ShopCharacter.textPurchased;
-        }
-        else
-        {
-            nitroCostLabel.text = shop.nitroLevels[level].price.ToString();
-        }
-
-        level = shop.players[car].magnetLevel;
-        if (level >= shop.magnetLevels.Length)
-        {
-            magnetCostLabel.text = ShopCharacter.textPurchased;
-        }
-        else
-        {
-            magnetCostLabel.text = shop.magnetLevels[level].price.ToString();
-        }
-
-        level = shop.players[car].multScoreLevel;
-        if (level >= shop.multScoreLevels.Length)
-        {
-            multScoreCostLabel.text = ShopCharacter.textPurchased;
-        }
-        else
-        {
-            multScoreCostLabel.text = shop.multScoreLevels[level].price.ToString();
-        }
+    // A level equal to the table length means every upgrade is bought.
+    private void ShowUpgradeCost(UILabel label, ShopCharacter.ItemData[] levels, int level)
+    {
+        label.text = level >= levels.Length ? ShopCharacter.textPurchased : levels[level].price.ToString();
     }
 
     public void UpdateMissions()
