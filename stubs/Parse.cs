@@ -9,38 +9,16 @@ using System.Threading.Tasks;
 
 namespace Parse
 {
+    /// <summary>A matching row; the game only counts them.</summary>
     public class ParseObject
     {
-        private readonly Dictionary<string, string> fields = new Dictionary<string, string>();
-
         internal ParseObject()
         {
-        }
-
-        public string ClassName { get; private set; }
-
-        /// <summary>The field's value as text (strings unquoted); null when the row has no such field.</summary>
-        public object this[string key]
-        {
-            get
-            {
-                string value;
-                return fields.TryGetValue(key, out value) ? value : null;
-            }
         }
 
         public static ParseQuery<ParseObject> GetQuery(string className)
         {
             return new ParseQuery<ParseObject>(className, new List<KeyValuePair<string, string>>());
-        }
-
-        internal void Fill(string className, JsonElement row)
-        {
-            ClassName = className;
-            foreach (JsonProperty property in row.EnumerateObject())
-            {
-                fields[property.Name] = ParseQuery<ParseObject>.Text(property.Value);
-            }
         }
     }
 
@@ -91,9 +69,7 @@ namespace Parse
                 {
                     if (row.ValueKind == JsonValueKind.Object && Matches(row))
                     {
-                        T result = (T)Activator.CreateInstance(typeof(T), true);
-                        result.Fill(className, row);
-                        found.Add(result);
+                        found.Add((T)Activator.CreateInstance(typeof(T), true));
                     }
                 }
             }
@@ -113,7 +89,7 @@ namespace Parse
             return true;
         }
 
-        internal static string Text(JsonElement value)
+        private static string Text(JsonElement value)
         {
             return value.ValueKind == JsonValueKind.String ? value.GetString() : value.GetRawText();
         }

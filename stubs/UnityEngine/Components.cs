@@ -29,22 +29,11 @@ namespace UnityEngine
         public Vector3 velocity;
         public bool useGravity = true;
         public bool isKinematic;
-        public float mass = 1;
 
+        /// <summary>A velocity change is added as it is; other modes act over one fixed step on a unit mass.</summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            if (mode == ForceMode.VelocityChange)
-            {
-                velocity += force;
-            }
-            else if (mode == ForceMode.Impulse)
-            {
-                velocity += force / mass;
-            }
-            else
-            {
-                velocity += force * Time.fixedDeltaTime / (mode == ForceMode.Force ? mass : 1);
-            }
+            velocity += mode == ForceMode.VelocityChange || mode == ForceMode.Impulse ? force : force * Time.fixedDeltaTime;
         }
     }
 
@@ -102,18 +91,13 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public float speed = 1;
-        private string state = "";
 
-        public void Play(string stateName) { state = stateName; }
-
-        /// <summary>Not the engine's API: the stand-in's way to read the state last played.</summary>
-        public string PlayingState { get { return state; } }
+        public void Play(string stateName) { }
     }
 
     public class AudioSource : Behaviour
     {
         public float volume = 1;
-        public bool loop;
         public bool isPlaying { get; private set; }
 
         public void Play() { isPlaying = true; }

@@ -230,7 +230,6 @@ namespace UnityEngine
         internal static void Frame(float delta)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = delta;
             float scaled = delta * Time.timeScale;
             Broadcast("Start", false);
 

@@ -206,8 +206,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledSelf && owner.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour

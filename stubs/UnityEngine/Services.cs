@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public static float time;
         public static float deltaTime;
-        public static float unscaledDeltaTime;
         public static float timeScale = 1;
         public static float timeSinceLevelLoad;
         public static float fixedDeltaTime = 0.02f;
@@ -19,7 +18,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledDeltaTime = timeSinceLevelLoad = 0;
+            time = deltaTime = timeSinceLevelLoad = 0;
             timeScale = 1;
             frameCount = 0;
         }
@@ -146,11 +145,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Prefs.ints[key] = value; }
         public static void SetFloat(string key, float value) { Prefs.floats[key] = value; }
         public static void SetString(string key, string value) { Prefs.strings[key] = value; }
-
-        public static bool HasKey(string key)
-        {
-            return Prefs.ints.ContainsKey(key) || Prefs.floats.ContainsKey(key) || Prefs.strings.ContainsKey(key);
-        }
 
         public static void Save()
         {
