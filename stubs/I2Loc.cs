@@ -32,14 +32,10 @@ namespace I2.Loc
         /// </summary>
         internal static void Reload()
         {
-            if (sources == null)
+            if (sources != null)
             {
-                return;
+                sources[0].Load(ReadFile());
             }
-            LanguageSource source = sources.Count > 0 ? sources[0] : new LanguageSource();
-            source.Load(ReadFile());
-            sources.Clear();
-            sources.Add(source);
         }
 
         private static List<List<string>> ReadFile()
