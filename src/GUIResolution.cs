@@ -132,10 +132,9 @@ public class GUIResolution : MonoBehaviour
         {
             float aspect = ((float)Screen.width) / ((float)Screen.height);
             float dAspect = ((float)deviceList[device].width) / ((float)deviceList[device].height);
-            float diff = Mathf.Abs(aspect - dAspect);
             // When the screen is in the other orientation from the entry, the entry's width
             // becomes the height to scale to.
-            if (diff > 0.01f)
+            if ((aspect > 1) != (dAspect > 1))
             {
                 manualHeight = (int)(w * deviceList[device].pixelSize);
             }

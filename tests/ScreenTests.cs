@@ -63,6 +63,7 @@ public class ScreenTests : SceneTest
         Assert.Equal("iPad2x 1024 BackgroundTablet", Profile(1536, 2048));
         Assert.Equal("iPad 768 BackgroundTablet", Profile(800, 600));
         Assert.Equal("Nexus7 1280 BackgroundTablet", Profile(900, 1440));
+        Assert.Equal("iPhone4 640 BackgroundPhone", Profile(1000, 700));
     }
 
     [Fact]
