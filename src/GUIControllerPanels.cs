@@ -93,6 +93,7 @@ public partial class GUIController : MonoBehaviour
         SetShieldAmount(GameData.LoadShields());
         SetFullMultiplyAmount(GameData.LoadFullMultiplys());
         UpdateMissions();
+        ShowFreeBoxBtt();
 
         OpenPanelNews();
     }
@@ -227,6 +228,7 @@ public partial class GUIController : MonoBehaviour
         panelTutorial.SetActive(false);
 
         panelIni.SetActive(true);
+        ShowFreeBoxBtt();
     }
 
     public void DisableTutorial()
@@ -362,6 +364,16 @@ public partial class GUIController : MonoBehaviour
                 rewardLabel.text = reward.item + " " + reward.amount;
             }
         }
+    }
+
+    // The daily count restarts once the reset period is over; the button shows only while a box is available.
+    private void ShowFreeBoxBtt()
+    {
+        if (ShopCharacter.Instance.IsFreeBoxResetTime())
+        {
+            ShopCharacter.Instance.ResetFreeBox();
+        }
+        freeBoxButton.SetActive(ShopCharacter.Instance.IsFreeBoxAvailable());
     }
 
     public void DisableFreeBoxBtt()

@@ -159,7 +159,6 @@ public class ShopTests : SceneTest
     public void FreeBoxIsCountedAndWaitsItsPeriodUpToTheDailyMaximum()
     {
         Scene.Load();
-        Assert.True(Shop.IsFreeBoxResetTime());
         Assert.True(Shop.IsFreeBoxAvailable());
         Shop.FreeBox();
         Assert.Equal(1, GameData.LoadFreeBoxCount());
@@ -178,6 +177,25 @@ public class ShopTests : SceneTest
         Assert.False(Shop.IsFreeBoxResetTime());
         PlayerPrefs.SetString("FreeBoxResetTime", DateTime.UtcNow.AddHours(-25).Ticks.ToString());
         Assert.True(Shop.IsFreeBoxResetTime());
+    }
+
+    [Fact]
+    public void HomePanelShowsFreeBoxOnlyWhenAvailableAfterResettingTheDailyCount()
+    {
+        PlayerPrefs.SetInt("FreeBoxCount", 3);
+        Scene.Load();
+        Assert.True(Gui.freeBoxButton.activeSelf);
+        Assert.Equal(0, GameData.LoadFreeBoxCount());
+        Shop.FreeBox();
+        Gui.OpenPanelIni();
+        Assert.False(Gui.freeBoxButton.activeSelf);
+        PlayerPrefs.SetString("FreeBoxUsedTime", DateTime.UtcNow.AddMinutes(-31).Ticks.ToString());
+        PlayerPrefs.SetInt("FreeBoxCount", 3);
+        Gui.OpenPanelIni();
+        Assert.False(Gui.freeBoxButton.activeSelf);
+        PlayerPrefs.SetString("FreeBoxResetTime", DateTime.UtcNow.AddHours(-25).Ticks.ToString());
+        Gui.OpenPanelIni();
+        Assert.True(Gui.freeBoxButton.activeSelf);
     }
 
     [Fact]
