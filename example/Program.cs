@@ -6,8 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the scene and runs frames; each typed line stands for a tap: "Component.Method args" calls that
-/// public method of the scene's component, "wait N" lets N seconds pass. After each line the screen is
-/// printed: the active panel and the text of every active label.
+/// public method of the scene's component (or object), "wait N" lets N
+/// seconds pass. After each line the screen is printed: the active panel and the text of every active label.
 /// </summary>
 public static class Program
 {
@@ -41,6 +41,9 @@ public static class Program
             }
             Console.WriteLine(Screen());
         }
+        // The player leaves the app: a phone pauses it, and the engine writes PlayerPrefs as it quits.
+        EngineHost.ApplicationPause(true);
+        EngineHost.ApplicationQuit();
         return failed || EngineHost.Exceptions.Count > 0 ? 1 : 0;
     }
 
@@ -54,7 +57,8 @@ public static class Program
             return null;
         }
         string[] target = words[0].Split('.');
-        MonoBehaviour component = FindComponent(target[0]);
+        // As a scene button does, a line may name an object instead of a component.
+        object component = (object)FindComponent(target[0]) ?? FindObject(target[0]);
         int count = words.Length - 1;
         foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
         {
@@ -72,7 +76,7 @@ public static class Program
             object result = method.Invoke(component, values);
             if (result is IEnumerator routine)
             {
-                component.StartCoroutine(routine);
+                ((MonoBehaviour)component).StartCoroutine(routine);
                 result = null;
             }
             EngineHost.Step(1f / 30f);
@@ -96,9 +100,23 @@ public static class Program
                 found = behaviour;
             }
         }
+        return found;
+    }
+
+    /// <summary>The scene object of that name, an active one first.</summary>
+    private static GameObject FindObject(string name)
+    {
+        GameObject found = null;
+        foreach (Transform transform in (Transform[])UnityEngine.Resources.FindObjectsOfTypeAll(typeof(Transform)))
+        {
+            if (transform.name == name && (found == null || (!found.activeInHierarchy && transform.gameObject.activeInHierarchy)))
+            {
+                found = transform.gameObject;
+            }
+        }
         if (found == null)
         {
-            throw new ArgumentException("no component " + typeName + " in the scene");
+            throw new ArgumentException("no component or object " + name + " in the scene");
         }
         return found;
     }

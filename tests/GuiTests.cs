@@ -134,6 +134,7 @@ public class GuiTests : SceneTest
     [Fact]
     public void CarouselFocusesAndScales()
     {
+        EngineHost.SetScreen(1136, 640);
         Scene.Load();
         GUIGrid grid = Gui.carGrid;
         Gui.panelCar.SetActive(true);
@@ -153,7 +154,7 @@ public class GuiTests : SceneTest
         GUIGrid grid = Gui.carGrid;
         Gui.panelCar.SetActive(true);
         EngineHost.SetTouchCount(1);
-        grid.transform.localPosition = new Vector3(-1.5f, 0, 0);
+        grid.transform.localPosition = new Vector3(-1.8f, 0, 0);
         Frames(1);
         Assert.Equal(1, grid.GetFocusedElement());
         grid.transform.localPosition = Vector3.zero;

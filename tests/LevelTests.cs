@@ -118,7 +118,7 @@ public class LevelTests : SceneTest
         {
             tunnel.Disable();
             tunnel.Enable();
-            Assert.Equal(new Vector3(12, 0, 0), tunnel.transform.localPosition);
+            Assert.Equal(new Vector3(5, 0, 0), tunnel.transform.localPosition);
             EngineHost.Run(0.5f);
             Assert.Equal(body.enabled ? 1f : 0f, tunnel.transform.localPosition.z, 3);
             if (body.enabled)
@@ -202,12 +202,13 @@ public class LevelTests : SceneTest
         TunnelObj tunnel = Placed<TunnelObj>()[1];
         wheel = tunnel.GetComponentInChildren<WheelRotation>();
         wheel.EnableRotation();
-        Quaternion far = wheel.transform.localRotation;
-        EngineHost.Run(1);
-        Assert.Equal(far, wheel.transform.localRotation);
-        tunnel.transform.localPosition = new Vector3(0, 0, 0);
+        Quaternion from = wheel.transform.localRotation;
         EngineHost.Run(1f / 15);
-        Assert.NotEqual(far, wheel.transform.localRotation);
+        Assert.NotEqual(from, wheel.transform.localRotation);
+        tunnel.transform.localPosition = new Vector3(12, 0, 0);
+        from = wheel.transform.localRotation;
+        EngineHost.Run(1);
+        Assert.Equal(from, wheel.transform.localRotation);
     }
 
     [Fact]

@@ -91,7 +91,7 @@ public class OfferTests : SceneTest
         Assert.False(Timer.gameObject.activeSelf);
         Assert.False(PopUp.activeSelf);
 
-        ShopCharacter.Instance.GetPackWithId(Scene.Prefix + "packstarter").OnRefund();
+        ShopCharacter.Instance.GetPackWithId(Scene.StarterPackId).OnRefund();
         ReopenHome();
         Assert.True(Banner.activeSelf);
         Assert.True(Timer.gameObject.activeSelf);

@@ -8,16 +8,16 @@ public class PackTests : SceneTest
 
     private static Pack Buy(string id)
     {
-        Services.Store.MarkPaid(Scene.Prefix + id);
-        AlleTro.Bridge.buyProduct(Scene.Prefix + id);
-        return Shop.GetPackWithId(Scene.Prefix + id);
+        Services.Store.MarkPaid(id);
+        AlleTro.Bridge.buyProduct(id);
+        return Shop.GetPackWithId(id);
     }
 
     [Fact]
     public void StarterPackBoughtInTheStoreGrantsEverythingOnce()
     {
         Scene.Load();
-        Pack pack = Buy("packstarter");
+        Pack pack = Buy(Scene.StarterPackId);
         Assert.True(Shop.IsPlayerUnlocked(3));
         Assert.True(Shop.IsSkinUnlocked(3));
         Assert.Equal(0, Shop.GetSelectedCar());
@@ -30,7 +30,7 @@ public class PackTests : SceneTest
         Assert.False(Shop.buying);
 
         pack.OnPackRestored();
-        Buy("packstarter");
+        Buy(Scene.StarterPackId);
         Assert.Equal(5000, GameData.LoadCoin());
         Assert.Equal(3, GameData.LoadImpulses());
     }
@@ -41,13 +41,13 @@ public class PackTests : SceneTest
         PlayerPrefs.SetInt("UnlockCar3", 1);
         PlayerPrefs.SetInt("UnlockSkin3", 1);
         Scene.Load();
-        Buy("packstarter");
+        Buy(Scene.StarterPackId);
         Assert.Equal(0, GameData.LoadCoin());
         Assert.Equal(0, GameData.LoadImpulses());
         Assert.True(GameData.IsPackUnlocked("PackStarter"));
 
-        Buy("packitems");
-        Buy("packitems");
+        Buy(Scene.Prefix + "packitems");
+        Buy(Scene.Prefix + "packitems");
         Assert.Equal(10, GameData.LoadShields());
     }
 
@@ -71,8 +71,8 @@ public class PackTests : SceneTest
         Scene.Load();
         Services.Store.MarkPaid(Scene.Prefix + "car04");
         Shop.BuyCar(3);
-        Buy("packstarter");
-        Pack starter = Shop.GetPackWithId(Scene.Prefix + "packstarter");
+        Buy(Scene.StarterPackId);
+        Pack starter = Shop.GetPackWithId(Scene.StarterPackId);
         starter.OnRefund();
         Assert.True(Shop.IsPlayerUnlocked(3));
         Assert.False(Shop.IsSkinUnlocked(3));
@@ -80,7 +80,7 @@ public class PackTests : SceneTest
         Assert.Equal(5000, GameData.LoadCoin());
 
         Shop.BuyCar(1);
-        Pack all = Buy("packall");
+        Pack all = Buy(Scene.Prefix + "packall");
         Assert.True(Shop.AllPlayersUnlocked());
         all.OnRefund();
         Assert.True(Shop.IsPlayerUnlocked(0));

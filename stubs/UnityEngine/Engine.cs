@@ -407,6 +407,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Quits the application; the engine writes PlayerPrefs to disk then.</summary>
+        public static void ApplicationQuit()
+        {
+            PlayerPrefs.Save();
+        }
+
         /// <summary>Clears the scene, time, prefs, screen, input and the other stand-ins' state.</summary>
         public static void Reset(int seed = 0)
         {
