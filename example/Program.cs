@@ -6,8 +6,9 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the scene and runs frames; each typed line stands for a tap: "Component.Method args" calls that
-/// public method of the scene's component (or object), "wait N" lets N
-/// seconds pass. After each line the screen is printed: the active panel and the text of every active label.
+/// public method of the scene's component (or object), "hit A B" reports a collision, "wait N" lets N
+/// seconds pass. After each line the screen is printed: the active panel and the text of every active
+/// label.
 /// </summary>
 public static class Program
 {
@@ -54,6 +55,16 @@ public static class Program
         if (words[0] == "wait")
         {
             EngineHost.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+            return null;
+        }
+        if (words[0] == "hit")
+        {
+            // No physics here: a collision is reported to both objects, each with the other.
+            GameObject first = FindObject(words[1]);
+            GameObject second = FindObject(words[2]);
+            first.SendMessage("OnCollisionEnter", new Collision(second), SendMessageOptions.DontRequireReceiver);
+            second.SendMessage("OnCollisionEnter", new Collision(first), SendMessageOptions.DontRequireReceiver);
+            EngineHost.Step(1f / 30f);
             return null;
         }
         string[] target = words[0].Split('.');

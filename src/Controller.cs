@@ -56,6 +56,20 @@ public class Controller : MonoBehaviour
         }
     }
 
+    // Only traffic costs the running vehicle a life; the ball handles its own hit.
+    void OnCollisionEnter(Collision collision)
+    {
+        if (GameController.Instance.PlayerIsRunning() && GameController.Instance.GetPlayerController() == this &&
+            collision.gameObject.GetComponent<ControllerEnemyRandom>() != null)
+        {
+            GameAttribute.Instance.ActiveShakeCamera();
+            if (!GameAttribute.Instance.ageless)
+            {
+                GameAttribute.Instance.life--;
+            }
+        }
+    }
+
     public void Impulse()
     {
         timeImpulse = impulseDuration;

@@ -94,6 +94,7 @@ public class GameController : MonoBehaviour
 
         playerController = ShopCharacter.Instance.GetPlayer().GetComponent<Controller>();
         playerController.enabled = true;
+        GameAttribute.Instance.Reset();
         ShopCharacter.Instance.StartAnimation();
 
         GUIController.instance.panelIni.SetActive(false);
@@ -175,7 +176,7 @@ public class GameController : MonoBehaviour
 
     public bool PlayerIsRunning()
     {
-        return IsPlaying() && !GameAttribute.Instance.pause;
+        return IsPlaying() && !GameAttribute.Instance.pause && GameAttribute.Instance.life > 0;
     }
 
     public bool IsDoingTutorial()

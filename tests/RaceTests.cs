@@ -94,6 +94,40 @@ public class RaceTests : SceneTest
     }
 
     [Fact]
+    public void TrafficHitCostsALifeUnlessShieldedAndTheLastStopsTheVehicleForSaveMe()
+    {
+        GameAttribute ga = Start();
+        Controller player = GameController.Instance.GetPlayerController();
+        ga.life = 2;
+        Program.Run("hit Vehicle01 Ball");
+        player.Shield();
+        Program.Run("hit Vehicle01 EnemyRandom1");
+        Assert.Equal(2f, ga.life);
+        EngineHost.Run(5);
+        Program.Run("hit EnemyRandom1 Vehicle01");
+        Assert.Equal(1f, ga.life);
+        Program.Run("hit Vehicle01 EnemyRandomXL");
+        Assert.Equal(0f, ga.life);
+        float z = player.transform.position.z;
+        EngineHost.Run(1);
+        Assert.Equal(z, player.transform.position.z);
+        Assert.Equal("SaveMe", GUIController.instance.GetActivePanelName());
+    }
+
+    [Fact]
+    public void SecondRunStartsAtTheStartLineWithoutGrowingThePool()
+    {
+        GameAttribute ga = Start();
+        EngineHost.Run(20);
+        ga.life = 0;
+        EngineHost.Run(5.2f);
+        GameController.Instance.Play();
+        Assert.Equal(0f, GameController.Instance.GetPlayerController().transform.position.z);
+        EngineHost.Run(1);
+        Assert.Equal(4, Resources.FindObjectsOfTypeAll(typeof(PullObject)).Length);
+    }
+
+    [Fact]
     public void ScoreAddMultipliesAndDropsAdditionsReachingCap()
     {
         GameData.SaveMissionGroup(1);
