@@ -101,35 +101,34 @@ public static class Program
         return type.IsEnum ? Enum.Parse(type, word) : System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
     }
 
-    private static MonoBehaviour FindComponent(string typeName)
+    /// <summary>The scene's component of that type and that name test, an active one first; null when none.</summary>
+    private static Component Find(Type type, Predicate<Component> match)
     {
-        MonoBehaviour found = null;
-        foreach (MonoBehaviour behaviour in (MonoBehaviour[])UnityEngine.Resources.FindObjectsOfTypeAll(typeof(MonoBehaviour)))
+        Component found = null;
+        foreach (Component component in UnityEngine.Resources.FindObjectsOfTypeAll(type))
         {
-            if (behaviour.GetType().Name == typeName && (found == null || (!found.gameObject.activeInHierarchy && behaviour.gameObject.activeInHierarchy)))
+            if (match(component) && (found == null || (!found.gameObject.activeInHierarchy && component.gameObject.activeInHierarchy)))
             {
-                found = behaviour;
+                found = component;
             }
         }
         return found;
     }
 
+    private static MonoBehaviour FindComponent(string typeName)
+    {
+        return (MonoBehaviour)Find(typeof(MonoBehaviour), c => c.GetType().Name == typeName);
+    }
+
     /// <summary>The scene object of that name, an active one first.</summary>
     private static GameObject FindObject(string name)
     {
-        GameObject found = null;
-        foreach (Transform transform in (Transform[])UnityEngine.Resources.FindObjectsOfTypeAll(typeof(Transform)))
-        {
-            if (transform.name == name && (found == null || (!found.activeInHierarchy && transform.gameObject.activeInHierarchy)))
-            {
-                found = transform.gameObject;
-            }
-        }
+        Component found = Find(typeof(Transform), c => c.name == name);
         if (found == null)
         {
             throw new ArgumentException("no component or object " + name + " in the scene");
         }
-        return found;
+        return found.gameObject;
     }
 
     /// <summary>The active panel's name and the text of every active label.</summary>

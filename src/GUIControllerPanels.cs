@@ -275,30 +275,21 @@ public partial class GUIController : MonoBehaviour
 
     public void ShowCarPrices()
     {
-        int i = carGrid.GetFocusedElement();
+        ShopCharacter.CharacterData car = ShopCharacter.Instance.players[carGrid.GetFocusedElement()];
         ShopCharacter.Instance.LoadVehiclePrices();
-        if (ShopCharacter.Instance.players[i].isUnLock)
-        {
-            carPriceLabel.text = ShopCharacter.textPurchased;
-        }
-        else
-        {
-            carPriceLabel.text = ShopCharacter.Instance.players[i].priceText;
-        }
+        ShowPrice(carPriceLabel, car.isUnLock, car.priceText);
     }
 
     public void ShowSkinPrices()
     {
-        int i = skinGrid.GetFocusedElement();
+        ShopCharacter.SkinData skin = ShopCharacter.Instance.skins[skinGrid.GetFocusedElement()];
         ShopCharacter.Instance.LoadCharacterPrices();
-        if (ShopCharacter.Instance.skins[i].isUnLock)
-        {
-            skinPriceLabel.text = ShopCharacter.textPurchased;
-        }
-        else
-        {
-            skinPriceLabel.text = ShopCharacter.Instance.skins[i].priceText;
-        }
+        ShowPrice(skinPriceLabel, skin.isUnLock, skin.priceText);
+    }
+
+    private void ShowPrice(UILabel label, bool unlocked, string priceText)
+    {
+        label.text = unlocked ? ShopCharacter.textPurchased : priceText;
     }
 
     public void SetUpgradeItemsCost()
