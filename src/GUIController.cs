@@ -157,10 +157,6 @@ public partial class GUIController : MonoBehaviour
         {
             return "SaveMe";
         }
-        if (IsPanelPlay())
-        {
-            return "Gameplay";
-        }
         if (IsPanelDialog())
         {
             return "BuyDialog";
@@ -168,6 +164,10 @@ public partial class GUIController : MonoBehaviour
         if (IsPanelWait())
         {
             return "Waiting";
+        }
+        if (IsPanelPlay())
+        {
+            return "Gameplay";
         }
         if (IsPanelInfoRecord())
         {

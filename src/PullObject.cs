@@ -12,6 +12,12 @@ public class PullObject : MonoBehaviour
         AlleTro.Timer.TimerManager.Instance.AddTimer( 2f, RaiseBecameInvisibleEvent, this );
     }
 
+    private void OnEnable()
+    {
+        // A piece taken again from the pool drops the hide still pending from its last use.
+        AlleTro.Timer.TimerManager.Instance.RemoveAllTimersFrom( this );
+    }
+
     public void RaiseBecameInvisibleEvent()
     {
         OnObjectBecameInvisible.Invoke( this );

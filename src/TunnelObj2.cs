@@ -37,6 +37,6 @@ public class TunnelObj2 : MonoBehaviour
     public void Disable()
     {
         enabled = false;
-        model.SetActive(true);
+        model.SetActive(false);
     }
 }

@@ -52,9 +52,12 @@ public class User
 		{
 			generateUserId();
 		}
-		// When nothing was saved the query is still running, so Id stays empty until the handler
-		// sets it.
-		id = savedId;
+		else
+		{
+			// Set only when loaded: with nothing saved, Id stays empty until the query's handler,
+			// which may already have run, sets it.
+			id = savedId;
+		}
 	}
 	
 	private void generateUserId()

@@ -83,6 +83,14 @@ public class LevelTests : SceneTest
         Assert.True(piece.activeSelf);
         EngineHost.Run(0.2f);
         Assert.False(piece.activeSelf);
+
+        PullObject[] placed = Placed<PullObject>();
+        GameObject reused = placed[placed.Length - 1].gameObject;
+        reused.SendMessage("OnBecameInvisible");
+        reused.SetActive(false);
+        reused.SetActive(true);
+        EngineHost.Run(2.1f);
+        Assert.True(reused.activeSelf);
     }
 
     [Fact]
@@ -142,6 +150,8 @@ public class LevelTests : SceneTest
             moving += step > 0 ? 1 : 0;
         }
         Assert.InRange(moving, 1, 11);
+        mover.Disable();
+        Assert.False(mover.model.activeSelf);
     }
 
     [Fact]

@@ -37,6 +37,10 @@ public class TimerTests : SceneTest
         Assert.Equal(2, calls);
         EngineHost.Step(1);
         Assert.Equal(3, calls);
+        EngineHost.Step(2.5f);
+        Assert.Equal(4, calls);
+        EngineHost.Step(0.5f);
+        Assert.Equal(5, calls);
     }
 
     [Fact]

@@ -43,9 +43,9 @@ namespace AlleTro.Timer
             this.timeOutCallback();
             if( this.isPeriodic )
             {
-                // Keeps the overshoot: timeOut 1 with 1.3 elapsed leaves 0.3, so the next call
-                // comes 0.7 later. At most one call per update.
-                this.timePassedSinceTimerStart -= this.timeOut;
+                // Keeps the overshoot within one period: timeOut 1 with 1.3 or 2.3 elapsed leaves 0.3,
+                // so the next call comes 0.7 later. At most one call per update.
+                this.timePassedSinceTimerStart %= this.timeOut;
             }
         }
     }
