@@ -42,12 +42,12 @@ public class TimerOfferController : MonoBehaviour
             int offerTimeStarted = PlayerPrefs.GetInt( "OfferTime", -1 );
 
             // Seconds left, split into hours, minutes and seconds: 5000 gives 01:23:20.
-            int segSpent = ( int )( offerTimeStarted + ( offerTimeInHours * 3600 ) - AlleTro.Bridge.secondsFromUnixStartUntillNow() );
-            int diff = segSpent / 3600;
-            segSpent -= diff * 3600;
-            int diffM = segSpent / 60;
-            segSpent -= diffM * 60;
-            timerLabel.text = formatedStringOf( diff ) + ":" + formatedStringOf( diffM ) + ":" + formatedStringOf( segSpent );
+            int secondsLeft = ( int )( offerTimeStarted + ( offerTimeInHours * 3600 ) - AlleTro.Bridge.secondsFromUnixStartUntillNow() );
+            int hours = secondsLeft / 3600;
+            secondsLeft -= hours * 3600;
+            int minutes = secondsLeft / 60;
+            secondsLeft -= minutes * 60;
+            timerLabel.text = formatedStringOf( hours ) + ":" + formatedStringOf( minutes ) + ":" + formatedStringOf( secondsLeft );
         }
         else
         {

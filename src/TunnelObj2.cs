@@ -5,13 +5,13 @@ public class TunnelObj2 : MonoBehaviour
     public float speed;
     public GameObject model;
 
-    private Vector3 posIni;
+    private Vector3 scaleIni;
     private bool enabled;
 
     public void Awake()
     {
-        // posIni holds the scale, not the position; Enable restores it.
-        posIni = transform.localScale;
+        // Enable restores the scale taken here.
+        scaleIni = transform.localScale;
         enabled = false;
         model.SetActive(false);
     }
@@ -28,7 +28,7 @@ public class TunnelObj2 : MonoBehaviour
         // Three of the four values pass, a 75% chance to appear.
         if (Random.Range(0, 4) < 3)
         {
-            transform.localScale = posIni;
+            transform.localScale = scaleIni;
             enabled = true;
             model.SetActive(true);
         }

@@ -135,7 +135,7 @@ namespace Purchases
         {
             // Items and currency are not taken back, only vehicles, characters and the pack flag.
             refundVehicles();
-            redundCharacters();
+            refundCharacters();
             if( !string.IsNullOrEmpty( GameDataId ) )
             {
                 GameData.SavePackUnlocked( GameDataId, false );
@@ -212,7 +212,7 @@ namespace Purchases
             }
         }
 
-        private void redundCharacters()
+        private void refundCharacters()
         {
             if( unlockAllCharacters )
             {
