@@ -59,8 +59,7 @@ public class GUIGrid : MonoBehaviour
 	/// </summary>
 	void OffLimits()
 	{
-		bool isTouching=false;
-		isTouching = Input.touchCount>0;
+		bool isTouching = Input.touchCount>0;
 
 		if(focusedIndex == elements.Length-1 && isTouching==false)
 		{

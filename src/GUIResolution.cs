@@ -33,7 +33,7 @@ public class GUIResolution : MonoBehaviour
         // Exact resolution match first; with useForBothLandscapePortrait a swapped width and
         // height also matches.
         device = -1;
-        float aspect = ((float)Screen.width) / ((float)Screen.height);
+        float aspect = (float)Screen.width / Screen.height;
 
         for (int i = 0; i < deviceList.Length; i++)
         {
@@ -66,7 +66,7 @@ public class GUIResolution : MonoBehaviour
             for (int i = 0; i < deviceList.Length; i++)
             {
                 Device currentDevice = deviceList[i];
-                float deviceAspect = ((float)currentDevice.width) / ((float)currentDevice.height);
+                float deviceAspect = (float)currentDevice.width / currentDevice.height;
 
                 checkAspect(aspect, deviceAspect, ref i, ref bestAspectDiff, ref bestDevice);
 
@@ -74,7 +74,7 @@ public class GUIResolution : MonoBehaviour
                 {
                     // The swapped aspect is also tried, so a portrait entry can match a landscape
                     // screen.
-                    deviceAspect = ((float)currentDevice.height) / ((float)currentDevice.width);
+                    deviceAspect = (float)currentDevice.height / currentDevice.width;
                     checkAspect(aspect, deviceAspect, ref i, ref bestAspectDiff, ref bestDevice);
                 }
             }
@@ -130,8 +130,8 @@ public class GUIResolution : MonoBehaviour
 
         if (useForBothLandscapePortrait)
         {
-            float aspect = ((float)Screen.width) / ((float)Screen.height);
-            float dAspect = ((float)deviceList[device].width) / ((float)deviceList[device].height);
+            float aspect = (float)Screen.width / Screen.height;
+            float dAspect = (float)deviceList[device].width / deviceList[device].height;
             // When the screen is in the other orientation from the entry, the entry's width
             // becomes the height to scale to.
             if ((aspect > 1) != (dAspect > 1))

@@ -54,10 +54,9 @@ public class GUIWait : MonoBehaviour
         blurNGUI.enabled = true;
 
         //timer display animation
-        float val = clockDuration;
         clockT = clockDuration;
         // fillAmount is clamped by NGUI, so 3 shows as a full clock.
-        clock.fillAmount = val;
+        clock.fillAmount = clockDuration;
         clock.invert = false;
     }
 

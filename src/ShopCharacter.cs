@@ -1965,7 +1965,7 @@ public class ShopCharacter : MonoBehaviour
 	{
 		for (int i = 0; i < players.Length; i++) {
 			Controller p = players [i].player.GetComponent<Controller> ();
-			p.GetComponent<Controller> ().EnablePilot ();
+			p.EnablePilot ();
 		}
 	}
 	
@@ -1973,20 +1973,20 @@ public class ShopCharacter : MonoBehaviour
 	{
 		for (int i = 0; i < players.Length; i++) {
 			Controller p = players [i].player.GetComponent<Controller> ();
-			p.GetComponent<Controller> ().DisablePilot ();
+			p.DisablePilot ();
 		}
 	}
 
 	public void EnablePilot (int i)
 	{
 		Controller p = players [i].player.GetComponent<Controller> ();
-		p.GetComponent<Controller> ().EnablePilot ();
+		p.EnablePilot ();
 	}
 	
 	public void DisablePilot (int i)
 	{
 		Controller p = players [i].player.GetComponent<Controller> ();
-		p.GetComponent<Controller> ().DisablePilot ();
+		p.DisablePilot ();
 	}
 
 	public void ShowSidewalksBehind ()
